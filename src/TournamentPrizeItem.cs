@@ -19,10 +19,10 @@ public class TournamentPrizeItem : MonoBehaviour {
         if (descriptionLabel != null) descriptionLabel.text = _prizeBundle.description;
         if (rankLabel != null)
         {
-            // With rankTo 3 and rankFrom 1 this shows "3 - 1"; equal values show one number.
-            rankLabel.text = _prizeBundle.rankTo.ToString();
+            // With rankFrom 1 and rankTo 3 this shows "1 - 3"; equal values show one number.
+            rankLabel.text = _prizeBundle.rankFrom.ToString();
             if (_prizeBundle.rankTo != _prizeBundle.rankFrom)
-                rankLabel.text += " - " + _prizeBundle.rankFrom;
+                rankLabel.text += " - " + _prizeBundle.rankTo;
         }
 
         string _imageName = null;

@@ -215,8 +215,7 @@ public class UI_Upgrades : MonoBehaviour
                 break;
             case AttributeType.BatteryLife:
                 maxMultiple = Player.Instance.batteryLifeUpgradeIncrement.maxUpgradeAmount;
-                // BatteryLife is compared using BatteryLengthMultiplier.
-                currentMultiple = upgrade.BatteryLengthMultiplier;
+                currentMultiple = upgrade.BatteryLifeMultiplier;
                 break;
             case AttributeType.CriticalHit:
                 maxMultiple = Player.Instance.criticalUpgradeIncrement.maxUpgradeAmount;

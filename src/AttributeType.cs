@@ -1,0 +1,7 @@
+public enum AttributeType
+{
+    Damage,
+    BatteryLength,
+    BatteryLife,
+    CriticalHit
+}

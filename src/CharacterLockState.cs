@@ -1,0 +1,5 @@
+public enum CharacterLockState
+{
+    Locked,
+    Unlocked
+}

@@ -1,0 +1,6 @@
+public enum CharacterRarity
+{
+    Common,
+    Rare,
+    Legendary
+}

@@ -1,0 +1,5 @@
+public enum CharacterStoreState
+{
+    Locked,
+    Unlocked
+}

@@ -1,0 +1,6 @@
+public enum CurrencyCheckType
+{
+    Normal,
+    Add,
+    Remove
+}

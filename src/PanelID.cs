@@ -1,0 +1,6 @@
+public enum PanelID
+{
+    MainMenu,
+    HUD,
+    Duels
+}

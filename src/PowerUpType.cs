@@ -1,0 +1,7 @@
+public enum PowerUpType
+{
+    None,
+    CoinFrenzy,
+    SuperCharge,
+    SuperScore
+}

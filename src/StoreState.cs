@@ -1,0 +1,5 @@
+public enum StoreState
+{
+    Characters,
+    Torches
+}

@@ -1,0 +1,5 @@
+public enum TorchStoreState
+{
+    Locked,
+    Unlocked
+}
