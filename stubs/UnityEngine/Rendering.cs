@@ -40,6 +40,14 @@ namespace UnityEngine
         public Color GetColor(string property) => colors.TryGetValue(property, out Color color) ? color : default;
         public void SetFloat(string property, float value) => floats[property] = value;
         public float GetFloat(string property) => floats.TryGetValue(property, out float value) ? value : 0f;
+
+        public override string ToString()
+        {
+            string text = name;
+            foreach (var pair in colors) text += " " + pair.Key + "=" + pair.Value;
+            foreach (var pair in floats) text += " " + pair.Key + "=" + pair.Value;
+            return text;
+        }
     }
 
     public class MaterialPropertyBlock
@@ -70,6 +78,8 @@ namespace UnityEngine
             }
             set => m_Materials = (Material[])value.Clone();
         }
+
+        public Material[] sharedMaterials => (Material[])m_Materials.Clone();
 
         public Material material
         {
@@ -148,7 +158,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            string text = currentState ?? "";
+            string text = (currentState ?? "") + (lastTrigger != null ? " trigger=" + lastTrigger : "");
             foreach (var pair in bools) text += " " + pair.Key + "=" + pair.Value;
             return text.Trim();
         }
