@@ -65,9 +65,12 @@ public class Host
         Transform current = Scene.Root.transform;
         foreach (string name in path.Split('/', StringSplitOptions.RemoveEmptyEntries).SkipWhile(n => n == "Scene"))
         {
+            // NAME#N is the Nth child of that name.
+            string[] parts = name.Split('#');
+            int skip = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
             Transform next = null;
             for (int i = 0; i < current.childCount && next == null; i++)
-                if (current.GetChild(i).name == name) next = current.GetChild(i);
+                if (current.GetChild(i).name == parts[0] && skip-- == 0) next = current.GetChild(i);
             current = next ?? throw new ArgumentException("no object " + path);
         }
         return current.gameObject;

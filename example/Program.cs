@@ -5,7 +5,8 @@ public static class Program
 {
     public static void Main()
     {
-        var host = new Host();
+        var server = GameScene.StartServer();
+        var host = new Host(scene => scene.UseServer(server.BaseUrl, server.PublicKey, server.ApiKey));
         Console.WriteLine("Scene started. Commands: " + Host.Help);
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")

@@ -20,7 +20,8 @@ public class DuelsManager : MonoBehaviour
     private const string playerPrefsKey_privateKey = "EncryptedPrivateKey";
     private const string playerPrefsKey_encryptedDeviceAppToken = "DeviceAppTokenKey";
     private const string playerPrefsKey_playerName = "DuelsPlayerName";
-    private const string baseUrl = "https://api.amazonpinata.com/v1";
+    [SerializeField]
+    private string baseUrl = "https://api.amazonpinata.com/v1";
 
     [Header("Hierarchy + Common")]
     [SerializeField]
@@ -849,8 +850,10 @@ public class DuelsManager : MonoBehaviour
     }
     #endregion
 
-    const string gamePublicKey = "<Your Public key from Tech Dashboard Here>";
-    const string gameApiKey = "<Your API Key from Tech Dashboard Here>";
+    [SerializeField]
+    private string gamePublicKey = "<Your Public key from Tech Dashboard Here>";
+    [SerializeField]
+    private string gameApiKey = "<Your API Key from Tech Dashboard Here>";
 
     [Header("Admin - Hierarchy")]
     [SerializeField]
