@@ -12,13 +12,9 @@ public partial class GameScene
 {
     private DuelsManager duelsManager;
 
-    /// <summary>Starts the tournament server stand-in: one tournament a week long, one that ends in ninety seconds.</summary>
-    public static TournamentServer StartServer()
+    /// <summary>Starts the tournament server stand-in: one tournament a week long, one that ends soon (ninety seconds).</summary>
+    public static TournamentServer StartServer(double quickFlashSeconds = 90)
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
         var prizes = new[]
         {
             new PrizeBundle { title = "First Prize", description = "A large pile of coins", rankFrom = 1, rankTo = 1 },
@@ -26,9 +22,19 @@ public partial class GameScene
             new PrizeBundle { title = "Third Prize", description = "A small pile of coins", rankFrom = 4, rankTo = 10 },
         };
         var others = new Dictionary<string, int> { { "Glowworm", 900 }, { "Moth", 450 }, { "Lantern", 120 } };
-        return new TournamentServer(port,
+        return new TournamentServer(FreePort(),
             new Tournament { title = "Weekly Glow", subtitle = "Light the way", start = TimeSpan.FromHours(-1), end = TimeSpan.FromDays(7), prizeBundles = prizes, otherPlayers = others },
-            new Tournament { title = "Quick Flash", subtitle = "Ninety seconds", start = TimeSpan.FromMinutes(-1), end = TimeSpan.FromSeconds(90), prizeBundles = prizes, otherPlayers = others });
+            new Tournament { title = "Quick Flash", subtitle = "Ends soon", start = TimeSpan.FromMinutes(-1), end = TimeSpan.FromSeconds(quickFlashSeconds), prizeBundles = prizes, otherPlayers = others });
+    }
+
+    /// <summary>A loopback port that nothing listens on now.</summary>
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     /// <summary>Points DuelsManager's settings at a tournament service.</summary>
