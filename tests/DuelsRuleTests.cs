@@ -19,9 +19,11 @@ public class DuelsRuleTests : GameTest
         DesignManager.Instance.firstPrizeMinimum = 0;
         manager.AwardPrize(Prize("First Prize"), "t1", "m1");
         Assert.Equal(130, Coins);
+        var console = Console.Out;
         var log = new System.IO.StringWriter();
         Console.SetOut(log);
         manager.AwardPrize(Prize("Grand Prize"), "t1", "m1");
+        Console.SetOut(console);
         Assert.Contains("Problem processing a prize", log.ToString());
         Assert.Equal(130, Coins);
     }
