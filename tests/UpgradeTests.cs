@@ -4,15 +4,15 @@ using Xunit;
 
 public class UpgradeTests : GameTest
 {
-    private const string menu = "Canvas/MainMenu/";
+    private const string menu = "Canvas/Upgrades/";
 
     private string Count(string tab) => Text(menu + "Tabs/" + tab + "/CounterIcon/Count");
 
     private void Open(int coins)
     {
         CurrencyManager.AddCurrency(coins);
-        Do("call Canvas/MainMenu GameObject SetActive false");
-        Do("call Canvas/MainMenu GameObject SetActive true");
+        Do("call Canvas/Upgrades GameObject SetActive false");
+        Do("call Canvas/Upgrades GameObject SetActive true");
     }
 
     [Fact]
@@ -37,7 +37,7 @@ public class UpgradeTests : GameTest
         Assert.True(Get<Animator>(menu + "Tabs/Critical").GetBool("Selected"));
         Assert.False(Get<Button>(menu + "Upgrade").interactable);
 
-        GameManager.Instance.StartGame();
+        Do("click Canvas/MainMenu/Play");
         Do("click " + menu + "Tabs/Life");
         Assert.Equal("Up", Get<Animator>(menu + "UpgradesPanel").currentState);
         Assert.Equal("Battery Life", Text(menu + "Title"));
@@ -57,7 +57,7 @@ public class UpgradeTests : GameTest
         Assert.Equal("11", Text(menu + "Cost"));
         Assert.Equal("Torch damage 110.0%", Text(menu + "Description"));
         Assert.False(Get<Button>(menu + "Upgrade").interactable);
-        Do("call Canvas/MainMenu UI_Upgrades PurchaseUpgrade");
+        Do("call Canvas/Upgrades UI_Upgrades PurchaseUpgrade");
         Assert.Equal(5, Coins);
         Assert.Equal(1, Player.Instance.upgradeSystem.DamageCounter);
     }
@@ -65,7 +65,7 @@ public class UpgradeTests : GameTest
     [Fact]
     public void StartingARunSwitchesToTheHud()
     {
-        Do("click " + menu + "Play");
+        Do("click Canvas/MainMenu/Play");
         Assert.True(GameManager.IsCurrentGameState(GameState.InGame));
         Assert.False(Active("Canvas/MainMenu"));
         Assert.True(Active("Canvas/HUD"));
