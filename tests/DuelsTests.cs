@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -128,7 +129,7 @@ public class DuelsTests : GameTest
         Do("click Canvas/Duels/RecentTournament/Close");
         Assert.Equal(250, Coins);
         Assert.False(Active(duels + "RecentTournament"));
-        Until(() => Rows(duels + "Browser/List") == 1);
+        Until(() => Rows(duels + "Browser/List") > 0 && !Do("show " + duels + "Browser/List").Contains("Quick Flash"));
     }
 
     [Fact]
@@ -181,8 +182,9 @@ public class DuelsTests : GameTest
         Assert.Contains("Could not parse 'lots' into a valid number", Do("click Canvas/Duels/PlaceholderGame/Finish"));
         Do("type Canvas/Duels/PlaceholderGame/Score 700");
         Do("click Canvas/Duels/PlaceholderGame/Finish");
-        Until(() => Rows(duels + "Leaderboard/List") == 5);
-        Assert.Equal("700", Text(duels + "Leaderboard/List/LeaderboardRow(Clone)#2/Score"));
+        // Enabling Duels and Finish each submit a score and fetch the leaderboard, so its rows may come twice.
+        Until(() => Enumerable.Range(1, Rows(duels + "Leaderboard/List") - 1).Select(i => duels + "Leaderboard/List/LeaderboardRow(Clone)#" + i)
+            .Any(row => Active(row + "/You") && Text(row + "/Score") == "700"));
         Assert.False(Active(duels + "PlaceholderGame"));
     }
 
