@@ -927,6 +927,7 @@ public class DuelsManager : MonoBehaviour
                                 ResetUI(false);
                                 GetTournaments(TournamentFilterBys.live, Periods.all);          // Refresh the list to get the latest tournament data.
                                 CheckForRecentTournaments();        // Check if the player is in any tournaments that ended recently, therefore they won, and they never saw the leaderboard at the time, so show it through popup.
+                                break;
                             }
                         }
                         tournamentEndCheckTime = Time.time + 1f;
@@ -1086,15 +1087,21 @@ public class DuelsManager : MonoBehaviour
             busyPopup.SetActive( false );
         }
 
-        if (webRequest.isNetworkError) {
-            Debug.LogError(webRequest.error);
-            ShowError("NETWORK ERROR", "Unable to reach network");
-        } else {
-            string resultingText = System.Text.Encoding.UTF8.GetString(webRequest.downloadHandler.data);
-            _successCallback(webRequest.responseCode, resultingText);
+        try {
+            if (webRequest.isNetworkError) {
+                Debug.LogError(webRequest.error);
+                ShowError("NETWORK ERROR", "Unable to reach network");
+            } else {
+                string resultingText = System.Text.Encoding.UTF8.GetString(webRequest.downloadHandler.data);
+                if (webRequest.responseCode >= 400 && _failureCallback != null) {
+                    _failureCallback(webRequest.responseCode, resultingText);
+                } else {
+                    _successCallback(webRequest.responseCode, resultingText);
+                }
+            }
+        } finally {
+            webRequest.Dispose();
         }
-
-        webRequest.Dispose();
         webRequest = null;
     }
 
@@ -1220,7 +1227,7 @@ public class DuelsManager : MonoBehaviour
 
         yield return www;
 
-        cachedImages.Add(_url, www.texture);
+        cachedImages[_url] = www.texture;
 
         _rawImage.texture = cachedImages[_url];
     }
@@ -1255,13 +1262,13 @@ public class DuelsManager : MonoBehaviour
         string url = baseUrl + "/tournaments?filterBy=" + _filter + "&period=" + _period;
 
         DuelsGetRequest(url, gameApiKey, ((responseCode, text) => {
-            GetDeveloperTournamentListResponse response = JsonUtility.FromJson<GetDeveloperTournamentListResponse>(text);
             if (responseCode == 204 || String.IsNullOrEmpty(text)) {
                 DebugLog("Could not find any tournaments. Response code = '" + responseCode + "', text response = '" + text + "'");
                 tournaments = null;
                 noTournamentsMessage.SetActive(true);
                 tournamentListParent.gameObject.SetActive(false);
             } else {
+                GetDeveloperTournamentListResponse response = JsonUtility.FromJson<GetDeveloperTournamentListResponse>(text);
                 tournaments = response.tournaments;
                 if (tournaments == null) {
                     Debug.LogError("Valid '/tournaments' response but tournaments array is empty. Response code = '" + responseCode + "', text response = '" + text + "'");
@@ -1297,11 +1304,10 @@ public class DuelsManager : MonoBehaviour
                 DuelsGetRequest(url, gameApiKey, ((responseCode, text) => {
                     if(!recentTournamentBeingShown) {
 
-                        GetMatchDetailsResponse response = JsonUtility.FromJson<GetMatchDetailsResponse>(text);
-
                         if(String.IsNullOrEmpty(text)) {
                             Debug.LogError("Could not get GetMatchDetailsResponse for match '" + match.matchId + "', returned text was null.");
                         } else {
+                            GetMatchDetailsResponse response = JsonUtility.FromJson<GetMatchDetailsResponse>(text);
                             TimeSpan timeSinceEnded = response.tournamentDetails.GetEndDate().Subtract(DateTime.UtcNow);
                             // If the end date is less than the current time, the tournament has ended, so show the result popup screen.
                             if (timeSinceEnded.TotalMilliseconds < 0) {
@@ -1411,10 +1417,10 @@ public class DuelsManager : MonoBehaviour
             string url = baseUrl + "/matches/" + currentMatch.matchId + "/enter";
 
             DuelsPostRequest(url, null, gameApiKey, true, ((responseCode, text) => {
-                EnterMatchResponse enterMatchResponse = JsonUtility.FromJson<EnterMatchResponse>(text);
                 if (String.IsNullOrEmpty(text)) {
                     throw new UnityException("Could not get EnterMatchResponse, returned text was null");
                 }
+                EnterMatchResponse enterMatchResponse = JsonUtility.FromJson<EnterMatchResponse>(text);
                 if(enterMatchResponse.matchId != currentMatch.matchId) {
                     Debug.LogError("Something's gone wrong, matchId in response doesn't match.\nResponse text = '" + text + "'");
                 }
@@ -1437,10 +1443,10 @@ public class DuelsManager : MonoBehaviour
             string parameters = JsonUtility.ToJson(enterTournamentRequest);
             DuelsPostRequest(url, parameters, gameApiKey, true, ((responseCode, text) => {
 
-                response = JsonUtility.FromJson<EnterTournamentResponse>(text);
                 if (String.IsNullOrEmpty(text)) {
                     throw new UnityException("Could not get EnterTournamentRepsonse, returned text was null");
                 }
+                response = JsonUtility.FromJson<EnterTournamentResponse>(text);
 
                 currentMatch.matchId = response.matchId;
                 tournamentDetails.enableLeaderboardButton = true;
@@ -1467,6 +1473,12 @@ public class DuelsManager : MonoBehaviour
         // Destroy any leftover leaderboard items
         while (leaderboardListParent.childCount > 1) {
             DestroyImmediate(leaderboardListParent.GetChild(leaderboardListParent.childCount - 1).gameObject);
+        }
+        for (int i = yourScoreListItemParent.childCount - 1; i >= 0; i--) {
+            GameObject existing = yourScoreListItemParent.GetChild(i).gameObject;
+            if (existing.name.Contains("(Clone)")) {     // destroy clones only, don't destroy the template!
+                DestroyImmediate(existing);
+            }
         }
 
         // The first request fills the leaderboard list

@@ -105,6 +105,7 @@ public class DuelsTests : GameTest
     {
         SignIn();
         PlayAndReport(1, 200);
+        Until(() => !Active(duels + "Busy"));
         Do("click Canvas/Duels/Leaderboard/Back");
         Assert.True(Active(duels + "Details"));
         Assert.True(Get<Button>(duels + "Details/Leaderboard").interactable);
@@ -112,6 +113,8 @@ public class DuelsTests : GameTest
         Until(() => Active(duels + "Leaderboard") && Rows(duels + "Leaderboard/List") == 5);
         Assert.Equal("3", Text(duels + "Leaderboard/List/LeaderboardRow(Clone)#3/Rank"));
         Assert.Equal("Torchbearer", Text(duels + "Leaderboard/List/LeaderboardRow(Clone)#3/Name"));
+        Until(() => !Active(duels + "Busy"));
+        Assert.Equal(3, Rows(duels + "Leaderboard/YourScore"));
     }
 
     [Fact]
@@ -130,6 +133,21 @@ public class DuelsTests : GameTest
         Assert.Equal(250, Coins);
         Assert.False(Active(duels + "RecentTournament"));
         Until(() => Rows(duels + "Browser/List") > 0 && !Do("show " + duels + "Browser/List").Contains("Quick Flash"));
+    }
+
+    [Fact]
+    public void AScoreTheServiceRefusesIsNotCountedAsPlayed()
+    {
+        SignIn();
+        Do("click Canvas/Duels/Browser/List/TournamentRow(Clone)#2");
+        Do("click Canvas/Duels/Details/Play");
+        Until(() => Active("Canvas/HUD"));
+        Until(() => DuelsManager.lastTournamentEntered.GetEndDate() < DateTime.UtcNow);
+        DuelsManager.GameHasFinished(300);
+        Do("call Managers PanelManager EnableScreen Duels");
+        Until(() => !Active(duels + "Busy"));
+        Assert.False(PlayerPrefs.HasKey("MatchesAndTournamentsRecentlyPlayed"));
+        Assert.False(Active(duels + "Leaderboard"));
     }
 
     [Fact]

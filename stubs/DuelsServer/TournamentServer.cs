@@ -139,6 +139,7 @@ namespace DuelsServer
                 case "POST v1/matches/{id}/enter":
                     return (200, Entered(current));
                 case "PUT v1/matches/{id}/score":
+                    if (DateTime.UtcNow >= started + current.tournament.end) return (400, new { message = "Tournament has ended" });
                     int score = JsonDocument.Parse(body).RootElement.GetProperty("score").GetInt32();
                     current.scores[player.id] = (player.name, Math.Max(score, current.scores[player.id].score));
                     return (200, new { score = current.scores[player.id].score });

@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json)
         {
-            return string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, options);
+            return JsonSerializer.Deserialize<T>(json, options);
         }
     }
 
