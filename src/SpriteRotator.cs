@@ -18,10 +18,10 @@ public class SpriteRotator : MonoBehaviour
     {
         myTrans = transform;
 
-        // The integer Random.Range gives 0 to 359, and the start rotation is rotateSpeed times
-        // that count.
+        // The start rotation is a random 0 to 359 360ths of one second's turn, so the default speed
+        // starts at 0 to 359 degrees.
         if (randomOffset)
-            myTrans.Rotate(rotateSpeed * UnityEngine.Random.Range(0, 360));
+            myTrans.Rotate(rotateSpeed * (UnityEngine.Random.Range(0, 360) / 360f));
     }
 
     // Update is called once per frame

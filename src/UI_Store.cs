@@ -363,30 +363,31 @@ public class UI_Store : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts one watched ad for the current character. Reaching cost unlocks and equips it and
-    /// clamps the stored count to cost. For example, cost 3 with 2 watched gives 3, which unlocks.
-    /// Only the character fields are used for progress, even while the torch list is showing.
+    /// Counts one watched ad for the current character or torch, whichever list is showing.
+    /// Reaching cost unlocks and equips it and clamps the stored count to cost. For example, cost 3
+    /// with 2 watched gives 3, which unlocks.
     /// </summary>
     private void UpdateCharacterAdProgress()
     {
-        int adsCurrent = SaveData.GetItemAdsWatched(currentCharacter.store_id);
+        bool isCharStore = currentStoreState == StoreState.Characters;
+        string storeID = isCharStore ? currentCharacter.store_id : currentTorch.store_id;
+        int cost = isCharStore ? currentCharacter.cost : currentTorch.cost;
+        int adsCurrent = SaveData.GetItemAdsWatched(storeID);
         adsCurrent++;
 
-        if (adsCurrent >= currentCharacter.cost)
+        if (adsCurrent >= cost)
         {
-            UnlockCharacter(currentCharacter);
+            if (isCharStore) UnlockCharacter(currentCharacter); else UnlockTorch(currentTorch);
             SelectCharacter();
-            // The count is stored after SelectCharacter, which equips the centred item, not
-            // necessarily currentCharacter.
-            SaveData.SetItemAdsWatched(currentCharacter.store_id, currentCharacter.cost);
+            SaveData.SetItemAdsWatched(storeID, cost);
         }
         else
         {
-            SaveData.SetItemAdsWatched(currentCharacter.store_id, adsCurrent);
+            SaveData.SetItemAdsWatched(storeID, adsCurrent);
         }
 
-        adsCurrentText.text = SaveData.GetItemAdsWatched(currentStoreState == StoreState.Characters ? currentCharacter.store_id : currentTorch.store_id).ToString();
-        adsTargetText.text = currentStoreState == StoreState.Characters ? currentCharacter.cost.ToString() : currentTorch.cost.ToString();
+        adsCurrentText.text = SaveData.GetItemAdsWatched(storeID).ToString();
+        adsTargetText.text = cost.ToString();
     }
 
     /// <summary>

@@ -88,6 +88,12 @@ public class CharacterTests : GameTest
         host.Wait(0.25f);
         Assert.True(host.Find("Spinner").transform.rotation.w < 0.99f);
         Assert.Equal(Quaternion.identity.w, host.Find("Spinner/Upright").transform.rotation.w, 4);
+
+        var spun = new Transform[10];
+        for (int i = 0; i < spun.Length; i++) spun[i] = GameScene.Add<SpriteRotator>(GameScene.Obj("Spun", host.Scene.Root), "randomOffset", true).transform;
+        host.Wait(0);
+        Quaternion first = spun[0].rotation;
+        Assert.Contains(spun, t => System.Math.Abs(t.rotation.x * first.x + t.rotation.y * first.y + t.rotation.z * first.z + t.rotation.w * first.w) < 0.99999f);
     }
 
     [Fact]

@@ -108,6 +108,15 @@ public class StoreTests : GameTest
         Assert.Equal("char_ranger", SaveData.GetCurrentCharacterString());
         Assert.True(Active(store + "Equipped"));
         Assert.Equal("3", Text(store + "AdsTarget"));
+
+        Do("click " + store + "Torches");
+        Do("click " + store + "Next");
+        Do("call Canvas/Store UI_Store ShowWatchAd");
+        Do("click Canvas/Popups/YesNo/Confirm");
+        Assert.Equal(1, SaveData.GetItemAdsWatched("torch_ember"));
+        Assert.Equal("1", Text(store + "AdsCurrent"));
+        Assert.Equal("1500", Text(store + "AdsTarget"));
+        Assert.Equal("torch_classic", SaveData.GetCurrentTorchString());
     }
 
     [Fact]
