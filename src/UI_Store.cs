@@ -206,9 +206,9 @@ public class UI_Store : MonoBehaviour
         }
         else
         {
-            TorchStoreState charLockState = SaveData.IsTorchUnlocked(storeID);
+            TorchStoreState torchLockState = SaveData.IsTorchUnlocked(storeID);
 
-            if (charLockState == TorchStoreState.Locked)
+            if (torchLockState == TorchStoreState.Locked)
             {
                 // Torch milestones are read from the same charMilestones dictionary, keyed by the
                 // torch's store_id.
@@ -287,10 +287,10 @@ public class UI_Store : MonoBehaviour
         SaveData.UnlockTorch(_torch.store_id);
 
         AchievementManager.RegisterAchievement(AchievementType.UnlockTorch, 0, 1);
-        Dictionary<string, object> charData = new Dictionary<string, object>();
-        charData.Add("Torch Name", _torch.store_id);
-        charData.Add("Torch Rarity", _torch.torchRarity);
-        AnalyticsManager.PayloadCustomEvent("Torch Purchased", charData);
+        Dictionary<string, object> torchData = new Dictionary<string, object>();
+        torchData.Add("Torch Name", _torch.store_id);
+        torchData.Add("Torch Rarity", _torch.torchRarity);
+        AnalyticsManager.PayloadCustomEvent("Torch Purchased", torchData);
     }
 
     //Purchase button functions
@@ -317,16 +317,16 @@ public class UI_Store : MonoBehaviour
         IAPManager.BuyProduct(id, PurchaseIAPSuccess, PurchaseIAPFailed);
     }
 
-    private void PurchaseIAPSuccess(string _messgae)
+    private void PurchaseIAPSuccess(string _message)
     {
-        Debug.Log("IAP Purchase Successful: " + _messgae);
+        Debug.Log("IAP Purchase Successful: " + _message);
     }
 
-    private void PurchaseIAPFailed(string _messgae)
+    private void PurchaseIAPFailed(string _message)
     {
         var popupInfo = new PopupMessageBase.PopupInfo(LocIDs.Purcahse_Failed, null, LocIDs.Purcahse_Failed, LocIDs.Confirm_Ok, PopupWindowContainer.PopupIDs.Default, null, null, null);
         PopupWindowUI.instance.PopupOrQueue(popupInfo);
-        Debug.Log("IAP Purchase Failed: " + _messgae);
+        Debug.Log("IAP Purchase Failed: " + _message);
     }
 
     public void ShowWatchAd()
