@@ -51,10 +51,10 @@ public class UI_Upgrades : MonoBehaviour
 
     private BigInteger currentUpgradeCost;
     /// <summary>
-    /// Per attribute, indexed by (int)AttributeType: upgradeCostArray is the number of levels
+    /// Per attribute, indexed by (int)AttributeType: affordableUpgradeCounts is the number of levels
     /// currently affordable, and currentAffordability is their summed cost.
     /// </summary>
-    private int[] upgradeCostArray = new int[4];
+    private int[] affordableUpgradeCounts = new int[4];
     private BigInteger[] currentAffordability = new BigInteger[4];
 
     public bool menuActive;
@@ -412,7 +412,7 @@ public class UI_Upgrades : MonoBehaviour
     /// </summary>
     private int GetAffordableAmount(AttributeType _type, CurrencyCheckType _checkType = CurrencyCheckType.Normal)
     {
-        int a = (int)_type;
+        int attributeIndex = (int)_type;
         // A null first slot means the BigInteger array is still default, so every slot is
         // initialised to 0.
         if (currentAffordability[0] == null)
@@ -436,17 +436,17 @@ public class UI_Upgrades : MonoBehaviour
         switch (_checkType)
         {
             case CurrencyCheckType.Add:
-                startingPoint = upgradeCostArray[a];
+                startingPoint = affordableUpgradeCounts[attributeIndex];
                 break;
             case CurrencyCheckType.Remove:
-                startingPoint = upgradeCostArray[a] - 1;
+                startingPoint = affordableUpgradeCounts[attributeIndex] - 1;
                 finishPoint = 0;
                 next = -1;
                 break;
             case CurrencyCheckType.Normal:
                 // Normal mode discards the cache and starts over from the current level.
-                currentAffordability[a] = 0;
-                upgradeCostArray[a] = 0;
+                currentAffordability[attributeIndex] = 0;
+                affordableUpgradeCounts[attributeIndex] = 0;
                 break;
         }
 
@@ -477,48 +477,48 @@ public class UI_Upgrades : MonoBehaviour
             {
                 case CurrencyCheckType.Remove:
                     //If we cant afford the current amounts, we've hit the end of the amount we can affor at the current pace
-                    if (!CurrencyManager.CanAfford(currentAffordability[(int)_type]))
+                    if (!CurrencyManager.CanAfford(currentAffordability[attributeIndex]))
                     {
-                        currentAffordability[a] -= cost;
-                        upgradeCostArray[a]--;
+                        currentAffordability[attributeIndex] -= cost;
+                        affordableUpgradeCounts[attributeIndex]--;
 
                         // The count is clamped at zero so repeated removals never go negative.
-                        if (upgradeCostArray[a] <= 0) upgradeCostArray[a] = 0;
+                        if (affordableUpgradeCounts[attributeIndex] <= 0) affordableUpgradeCounts[attributeIndex] = 0;
 
                     }
                     else
                     {
-                        return upgradeCostArray[a];
+                        return affordableUpgradeCounts[attributeIndex];
                     }
 
                     break;
                 case CurrencyCheckType.Add:
                     //if we can afford the current amounts plus the next item we know we can afford up to this next value
-                    if (CurrencyManager.CanAfford(cost + currentAffordability[(int)_type]))
+                    if (CurrencyManager.CanAfford(cost + currentAffordability[attributeIndex]))
                     {
-                        currentAffordability[a] += cost;
-                        upgradeCostArray[a]++;
+                        currentAffordability[attributeIndex] += cost;
+                        affordableUpgradeCounts[attributeIndex]++;
                     }
                     else
                     {
-                        return upgradeCostArray[a];
+                        return affordableUpgradeCounts[attributeIndex];
                     }
                     break;
                 default:
-                    if (CurrencyManager.CanAfford(cost + currentAffordability[(int)_type]))
+                    if (CurrencyManager.CanAfford(cost + currentAffordability[attributeIndex]))
                     {
-                        currentAffordability[a] += cost;
-                        upgradeCostArray[a]++;
+                        currentAffordability[attributeIndex] += cost;
+                        affordableUpgradeCounts[attributeIndex]++;
                     }
                     else
                     {
-                        return upgradeCostArray[a];
+                        return affordableUpgradeCounts[attributeIndex];
                     }
                     break;
             }
         }
 
-        return upgradeCostArray[a];
+        return affordableUpgradeCounts[attributeIndex];
     }
 
     /// <summary>
@@ -528,10 +528,10 @@ public class UI_Upgrades : MonoBehaviour
     /// </summary>
     public void AdjustAvailableUpgrades(AttributeType _type, BigInteger _cost)
     {
-        int a = (int)_type;
+        int attributeIndex = (int)_type;
 
-        currentAffordability[a] -= _cost;
-        upgradeCostArray[a]--;
+        currentAffordability[attributeIndex] -= _cost;
+        affordableUpgradeCounts[attributeIndex]--;
 
     }
 }
