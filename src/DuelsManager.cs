@@ -1709,9 +1709,9 @@ public class DuelsManager : MonoBehaviour
 
         // Parse Metadata and play the corresponding minigame
         MinigameData minigameData = String.IsNullOrEmpty(_tournamentMetaData) ? new MinigameData() : JsonUtility.FromJson<MinigameData>(_tournamentMetaData);
-        var paylist = new Dictionary<string, object>();
-        paylist.Add("Event Type", minigameData.minigameType);
-        AnalyticsManager.PayloadCustomEvent("Event_Played", paylist);
+        var payload = new Dictionary<string, object>();
+        payload.Add("Event Type", minigameData.minigameType);
+        AnalyticsManager.PayloadCustomEvent("Event_Played", payload);
 
         if (minigameData.minigameType == MinigameManager.MinigameType.None) {
             UIManager.UI_MainMenu.StartGame();
@@ -1755,7 +1755,7 @@ public class DuelsManager : MonoBehaviour
         }
         if (validPrize) {
             var amount = GameManager.MultiplierBigIntByFloat(Player.Instance.upgradeSystem.CalculateRewardForOwl(), owlMultiplier);
-            CurrencyManager.AddCurrency(amount >= (Keiwando.BigInteger.BigInteger)min ? amount : (Keiwando.BigInteger.BigInteger)min);
+            CurrencyManager.AddCurrency(amount >= min ? amount : min);
         }
         return validPrize;
     }
