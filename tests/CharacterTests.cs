@@ -19,7 +19,7 @@ public class CharacterTests : GameTest
         Assert.Equal("Idle", Get<Animator>(art).currentState);
         Assert.False(Active(art + "/TorchParent/Beam"));
         Preview();
-        Assert.Equal(1, host.Find("CharacterPreview/CharacterParent").transform.childCount);
+        Assert.Equal(1, Rows("CharacterPreview/CharacterParent"));
         Do("call CharacterPreview UICharacterSpawner ToggleCharacterState false");
         Assert.False(Active("CharacterPreview/CharacterParent"));
     }

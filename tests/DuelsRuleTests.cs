@@ -6,8 +6,6 @@ using Xunit;
 
 public class DuelsRuleTests : GameTest
 {
-    private const string duels = "Canvas/Duels/";
-
     [Fact]
     public void APrizeGivesTheOwlRewardTimesItsMultiplierButAtLeastItsMinimum()
     {

@@ -6,11 +6,7 @@ using Xunit;
 
 public class DuelsTests : GameTest
 {
-    private const string duels = "Canvas/Duels/";
-
     public DuelsTests() : base(quickFlashSeconds: 4) { }
-
-    private int Rows(string path) => host.Find(path).transform.childCount;
 
     [Fact]
     public void FirstVisitShowsTheWelcomeThenRegistersAndListsTournaments()

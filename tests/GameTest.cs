@@ -10,6 +10,7 @@ using Xunit;
 
 public abstract class GameTest : IDisposable
 {
+    protected const string duels = "Canvas/Duels/";
     protected readonly TournamentServer server;
     protected readonly Host host;
 
@@ -25,6 +26,7 @@ public abstract class GameTest : IDisposable
     protected bool Active(string path) => host.Find(path).activeInHierarchy;
     protected string Text(string path) => host.Find(path).GetComponent<Text>().text;
     protected T Get<T>(string path) => host.Find(path).GetComponent<T>();
+    protected int Rows(string path) => host.Find(path).transform.childCount;
     protected static int Coins => int.Parse(PlayerPrefs.GetString("Currency", "0"));
 
     /// <summary>Runs frames until the condition holds, for at most ten seconds.</summary>
@@ -46,7 +48,7 @@ public abstract class GameTest : IDisposable
     protected void SignIn()
     {
         Register();
-        Until(() => host.Find("Canvas/Duels/Browser/List").transform.childCount == 2);
+        Until(() => Rows(duels + "Browser/List") == 2);
     }
 
     /// <summary>Plays the nth tournament of the list and reports the score, as the game would when its run ends.</summary>
@@ -57,6 +59,6 @@ public abstract class GameTest : IDisposable
         Until(() => Active("Canvas/HUD"));
         DuelsManager.GameHasFinished(score);
         Do("call Managers PanelManager EnableScreen Duels");
-        Until(() => host.Find("Canvas/Duels/Leaderboard/List").transform.childCount > 1);
+        Until(() => Rows(duels + "Leaderboard/List") > 1);
     }
 }

@@ -6,7 +6,7 @@ public class StoreTests : GameTest
 {
     private const string store = "Canvas/Store/";
 
-    private int Items => host.Find(store + "Scroll/Content").transform.childCount;
+    private int Items => Rows(store + "Scroll/Content");
 
     [Fact]
     public void OpeningTheStoreListsTheCharactersCentredOnTheEquippedOne()
